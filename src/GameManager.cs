@@ -646,11 +646,9 @@ namespace JalbeRel.TLMN
 
         public void OnDrawClick()
         {
-            ResetBoard();
-            // ResetBoard has already started a round with the old leader. This sets seat 0 as
-            // leader again and starts another.
+            // Seat 0 leads the round that ResetBoard starts.
             playingTurn.currentPlayerIdx = playingTurn.idxPlayerMain = 0;
-            NewTurn();
+            ResetBoard();
         }
         
         public void Test_NewTurn()
@@ -809,7 +807,7 @@ namespace JalbeRel.TLMN
                 info.cardNumberMax = cm.cardInfo.number;
                 info.cardNumberType = cm.cardInfo.type;
                 info.duplicate = realyResult.Count;
-                info.playingType = E_PlayingType.Doi;
+                info.playingType = E_PlayingType.Sanh;
                 if (playingTurn.ValidForAttack(info))
                 {
                     return realyResult;
