@@ -160,7 +160,6 @@ namespace UnityEngine
 			}
 			copy.transform = (Transform)copies[transform];
 			copy.transform.parent = null;
-			copy.transform.children.Clear();
 			copy.transform.SetParent(parent, false);
 			foreach (Transform child in transform.children) child.gameObject.CopyInto(copies, copy.transform);
 			return copy;
@@ -295,10 +294,10 @@ namespace UnityEngine
 		}
 
 		internal static void Step (Waiting w) {
-			if (!w.routine.MoveNext()) return;
+			// A coroutine that hid its own object stops there.
+			if (!w.routine.MoveNext() || !w.owner.gameObject.activeInHierarchy) return;
 			w.wakeAt = time + (w.routine.Current is WaitForSeconds wait ? wait.seconds : 0f);
 			waiting.Add(w);
-			StopInactive();
 		}
 
 		internal static void StopInactive () {

@@ -31,7 +31,11 @@ namespace TLMN.Tests
 
 		protected List<string> Table () {
 			return game.attackCardManager.lstAttackCardView.Where(v => v.gameObject.activeSelf)
-				.OrderBy(v => v.rt.localPosition.x).Select(v => v.cardInfo.number + "" + v.cardInfo.type).ToList();
+				.OrderBy(v => v.rt.localPosition.x).Select(v => Name(v.cardInfo)).ToList();
+		}
+
+		protected static string Name (CardInfo card) {
+			return card.number + "" + card.type;
 		}
 
 		/// <summary>Starts a game, then gives each seat the hand given for it.</summary>
@@ -120,7 +124,7 @@ namespace TLMN.Tests
 			Click("card 0");
 			Assert.Null(scene.Click("play"));
 			Assert.Equal(12, Seat(0).cards.Count);
-			Assert.Equal(new[] { played.number + "" + played.type }, Table());
+			Assert.Equal(new[] { Name(played) }, Table());
 			StringWriter screen = new StringWriter();
 			StandInPlayer.PrintScreen(screen);
 			Assert.Contains("ThrowSound (0, 0, 0) played 1", screen.ToString());
@@ -218,7 +222,7 @@ namespace TLMN.Tests
 		public void ShowSeat1sHand_LaysItOutOnTheTable () {
 			Click("start");
 			Click("showp2");
-			Assert.Equal(Seat(1).cards.Select(c => c.cardInfo.number + "" + c.cardInfo.type), Table());
+			Assert.Equal(Seat(1).cards.Select(c => Name(c.cardInfo)), Table());
 		}
 	}
 }

@@ -53,7 +53,7 @@ namespace TLMN.Tests
 		}
 
 		static string Names (List<CardManager> cards) {
-			return string.Join(" ", cards.Select(c => c.cardInfo.number + "" + c.cardInfo.type));
+			return string.Join(" ", cards.Select(c => Name(c.cardInfo)));
 		}
 
 		[Fact]
