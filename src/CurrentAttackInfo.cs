@@ -19,16 +19,16 @@ namespace JalbeRel.TLMN
             cardNumberType = E_CardType.None;
             this.playingType = playingType;
             this.duplicate = duplicate; 
-            // Number and suit maxima are taken separately, so the type need not belong to the
-            // highest card.
+            // The type is the suit of the highest card: the highest number, then the highest suit.
             for(int i = 0; i < lstSelectedCard.Count; i++)
             {
                 if(cardNumberMax < lstSelectedCard[i].cardInfo.number)
                 {
                     cardNumberMax = lstSelectedCard[i].cardInfo.number;
+                    cardNumberType = lstSelectedCard[i].cardInfo.type;
                 }
                 // Compares enum order, so suit strength follows the order of E_CardType values.
-                if(cardNumberType < lstSelectedCard[i].cardInfo.type)
+                else if(cardNumberMax == lstSelectedCard[i].cardInfo.number && cardNumberType < lstSelectedCard[i].cardInfo.type)
                 {
                     cardNumberType = lstSelectedCard[i].cardInfo.type;
                 }

@@ -88,7 +88,13 @@ namespace TLMN.Tests
 		}
 
 		[Fact]
-		public void ComputerBeatsARun_WithTheTopOfALongerRun () {
+		public void ComputerBeatsARun_WithAHigherSuitOnTheTopCard_OrTheTopOfALongerRun () {
+			// The run on the table is 1Co 2Bick 3Bick: its top card is 3Bick, which 3Chuon beats.
+			Deal(new[] { (1, Co), (2, Bick), (3, Bick), (11, Bick) },
+				new[] { (1, Bick), (2, Chuon), (3, Chuon), (9, Chuon) }, new[] { (9, Bick) }, new[] { (10, Bick) });
+			Play(0, 1, 2);
+			Assert.Equal(new[] { "1Bick", "2Chuon", "3Chuon" }, Table());
+			Click("quit");
 			Deal(new[] { (1, Bick), (2, Bick), (3, Bick), (11, Bick) },
 				new[] { (1, Chuon), (2, Chuon), (3, Chuon), (4, Chuon), (5, Chuon), (6, Chuon) },
 				new[] { (9, Bick) }, new[] { (10, Bick) });
