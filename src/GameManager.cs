@@ -711,8 +711,8 @@ namespace JalbeRel.TLMN
                 info.playingType = E_PlayingType.Doi;
                 if (playingTurn.ValidForAttack(info))
                 {
-                    // A 13 is held back while currentPlayer has more than seven cards.
-                    if (cm.cardInfo.number == 13 && currentPlayer.cards.Count > 7)
+                    // A 13 is held back while this seat has more than seven cards.
+                    if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
                     {
                         continue;
                     }
@@ -746,7 +746,7 @@ namespace JalbeRel.TLMN
                 info.playingType = E_PlayingType.Doi;
                 if (playingTurn.ValidForAttack(info))
                 {
-                    if (cm.cardInfo.number == 13 && currentPlayer.cards.Count > 7)
+                    if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
                     {
                         continue;
                     }
@@ -841,7 +841,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && currentPlayer.cards.Count > 7)
+                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
                         {
                             continue;
                         }
@@ -866,7 +866,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && currentPlayer.cards.Count > 7)
+                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
                         {
                             continue;
                         }
@@ -889,7 +889,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && currentPlayer.cards.Count > 7)
+                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
                         {
                             continue;
                         }
