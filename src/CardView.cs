@@ -13,12 +13,11 @@ namespace JalbeRel.TLMN
         [field: HideInInspector]
         public event System.Action<CardView> onClickMe;
         /// <summary>
-        /// The argument is a CardManager despite its name; its gameManager and cardInfo must
-        /// already be set.
+        /// The cardManager's gameManager and cardInfo must already be set.
         /// </summary>
-        public void InitMe(CardManager cardInfo)
+        public void InitMe(CardManager cardManager)
         {
-            cardManager = cardInfo;
+            this.cardManager = cardManager;
             ReloadTexture();
         }
         
