@@ -325,7 +325,7 @@ namespace JalbeRel.TLMN
         }
 
         /// <summary>
-        /// A Sanh needs 3 or more cards with strictly consecutive numbers. Any number 13 rejects
+        /// A Sanh needs 3 or more cards with strictly consecutive numbers. Any 2 (PigCard) rejects
         /// the run, and a repeated number fails the +1 test.
         /// </summary>
         public CurrentAttackInfo ValidSelectedCard_Continous(List<CardManager> cards)
@@ -343,7 +343,7 @@ namespace JalbeRel.TLMN
 
             for (int i = 0; i < sortedCards.Count - 1; i++)
             {
-                if (sortedCards[i].cardInfo.number == 13 || sortedCards[i + 1].cardInfo.number == 13)
+                if (sortedCards[i].cardInfo.number == GameConfig.PigCard || sortedCards[i + 1].cardInfo.number == GameConfig.PigCard)
                 {
                     return info;
                 }
@@ -711,8 +711,8 @@ namespace JalbeRel.TLMN
                 info.playingType = E_PlayingType.Doi;
                 if (playingTurn.ValidForAttack(info))
                 {
-                    // A 13 is held back while this seat has more than seven cards.
-                    if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
+                    // A 2 (PigCard) is held back while this seat has more than seven cards.
+                    if (cm.cardInfo.number == GameConfig.PigCard && pm.cards.Count > 7)
                     {
                         continue;
                     }
@@ -746,7 +746,7 @@ namespace JalbeRel.TLMN
                 info.playingType = E_PlayingType.Doi;
                 if (playingTurn.ValidForAttack(info))
                 {
-                    if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
+                    if (cm.cardInfo.number == GameConfig.PigCard && pm.cards.Count > 7)
                     {
                         continue;
                     }
@@ -841,7 +841,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
+                        if (cm.cardInfo.number == GameConfig.PigCard && pm.cards.Count > 7)
                         {
                             continue;
                         }
@@ -856,9 +856,9 @@ namespace JalbeRel.TLMN
                 {
                     List<CardManager> cms = lstTheSame[i];
                     CardManager cm = cms[cms.Count - 1];
-                    // Pairs are left intact unless their number is 12 or 13. Sets of three or more
+                    // Pairs are left intact unless they are Aces or 2s. Sets of three or more
                     // may give up their top card.
-                    if (cms.Count <= 2 && cm.cardInfo.number != 13 && cm.cardInfo.number != 12)
+                    if (cms.Count <= 2 && cm.cardInfo.number != GameConfig.PigCard && cm.cardInfo.number != GameConfig.ACard)
                     {
                         continue;
                     }
@@ -866,7 +866,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
+                        if (cm.cardInfo.number == GameConfig.PigCard && pm.cards.Count > 7)
                         {
                             continue;
                         }
@@ -889,7 +889,7 @@ namespace JalbeRel.TLMN
                     info.cardNumberType = cm.cardInfo.type;
                     if (playingTurn.ValidForAttack(info))
                     {
-                        if (cm.cardInfo.number == 13 && pm.cards.Count > 7)
+                        if (cm.cardInfo.number == GameConfig.PigCard && pm.cards.Count > 7)
                         {
                             continue;
                         }
@@ -1061,7 +1061,7 @@ namespace JalbeRel.TLMN
         }
 
         /// <summary>
-        /// Expects cards sorted by number. It skips 13s, and for repeated numbers it keeps only the
+        /// Expects cards sorted by number. It skips 2s, and for repeated numbers it keeps only the
         /// first card, which is the lowest type. Only runs of 3 or more are returned.
         /// </summary>
         public List<List<CardManager>> AI_GetContinousCards(List<CardManager> cards)
@@ -1075,7 +1075,7 @@ namespace JalbeRel.TLMN
             List<CardManager> tmps = new List<CardManager>();
             for (int i = 0; i < cards.Count; i++)
             {
-                if (cards[i].cardInfo.number == 13)
+                if (cards[i].cardInfo.number == GameConfig.PigCard)
                 {
                     continue;
                 }
