@@ -65,8 +65,7 @@ namespace JalbeRel.TLMN
             }
             // Rank, suit and raw values together, e.g. number 12, type 1 gives "A_ro_12_1" only if
             // Ro is 1; the raw pair keeps names unique.
-            string final = number + "_" + typeStr + "_" + this.number + "_" + (int)this.type;
-            return final;
+            return number + "_" + typeStr + "_" + this.number + "_" + (int)this.type;
         }
     }
 }

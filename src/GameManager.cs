@@ -190,7 +190,7 @@ namespace JalbeRel.TLMN
         public List<CardManager> ArrangeCardFromSmallToLarge(List<CardManager> cards)
         {
             List<CardManager> sorted = cards.OrderBy(order => order.cardInfo.number)
-                .ThenBy(order => (int)(order.cardInfo.type)).ToList();
+                .ThenBy(order => order.cardInfo.type).ToList();
 
             // debug
             for (int i = 0; i < sorted.Count; i++)
@@ -203,10 +203,8 @@ namespace JalbeRel.TLMN
 
         public List<AttackCardView> ArrangeCardFromSmallToLarge(List<AttackCardView> cards)
         {
-            List<AttackCardView> sorted = cards.OrderBy(order => order.cardInfo.number)
-                .ThenBy(order => (int) (order.cardInfo.type)).ToList();
-
-            return sorted;
+            return cards.OrderBy(order => order.cardInfo.number)
+                .ThenBy(order => order.cardInfo.type).ToList();
         }
 
         /// <summary>
@@ -254,10 +252,7 @@ namespace JalbeRel.TLMN
                 return null;
             }
             
-            CurrentAttackInfo info = new CurrentAttackInfo();
-            info.playingType = E_PlayingType.None;
-
-            info = ValidSelectedCard_SingleCard(cards);
+            CurrentAttackInfo info = ValidSelectedCard_SingleCard(cards);
             if (info.playingType != E_PlayingType.None)
             {
                 return info;

@@ -124,8 +124,7 @@ namespace JalbeRel.TLMN
 				CardManager c = cards[i];
 				c.view.rt.SetSiblingIndex(i);
 				c.view.gameObject.name = cards[i].cardInfo.ToViewName();
-				Vector3 vector = new Vector3(x, 0f, 0f);
-				LeanTween.move(c.view.rt, vector, 0.1f);
+				LeanTween.move(c.view.rt, new Vector3(x, 0f, 0f), 0.1f);
 			});
 		}
 
